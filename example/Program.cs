@@ -42,9 +42,9 @@ public static class Program {
 			return;
 		}
 		if (word [0] == "click") {
-			var b = Engine.Live ().SelectMany (g => g.components.OfType<MonoBehaviour> ()).FirstOrDefault (m => m.GetType ().GetMethod (arg, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly, Type.EmptyTypes) != null);
-			if (b == null) Console.WriteLine ("nothing live has " + arg);
-			else b.GetType ().GetMethod (arg, Type.EmptyTypes).Invoke (b, null);
+			var hit = Engine.Behaviours ().Select (b => (b, method: b.GetType ().GetMethod (arg, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly, Type.EmptyTypes))).FirstOrDefault (h => h.method != null);
+			if (hit.method == null) Console.WriteLine ("nothing live has " + arg);
+			else hit.method.Invoke (hit.b, null);
 		} else if (word [0] == "tap") {
 			var g = GameObject.Find (arg);
 			if (g == null) Console.WriteLine ("nothing live is named " + arg);

@@ -187,7 +187,7 @@ namespace UnityEngine {
 			return m?.Invoke (b, m.GetParameters ().Length == 0 ? null : new [] { arg });
 		}
 
-		static List<MonoBehaviour> Behaviours () { return Live ().SelectMany (g => g.components.OfType<MonoBehaviour> ()).ToList (); }
+		internal static List<MonoBehaviour> Behaviours () { return Live ().SelectMany (g => g.components.OfType<MonoBehaviour> ()).ToList (); }
 
 		public static void Frame (float length) {
 			Time.deltaTime = length * Time.timeScale;
