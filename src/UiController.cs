@@ -166,14 +166,14 @@ public class UiController : MonoBehaviour {
 
 			Music.sprite = m_on;
 			Music.SetNativeSize ();
-			AudioListener.volume = 1f;
+			AudioListener.volume = PlayerPrefs.GetInt ("sound");
 			PlayerPrefs.SetInt ("music",1);
 		}
 	}
 
 	/// <summary>
 	/// Applies the stored settings to the icons at start. Only the music setting sets the volume
-	/// here.
+	/// here, and music on keeps it 0 while sound is off.
 	/// </summary>
 	void SetSoundValues(){
 		if (PlayerPrefs.GetInt ("sound") == 0) {
@@ -197,7 +197,7 @@ public class UiController : MonoBehaviour {
 		} else {
 
 			Music.sprite = m_on;
-			AudioListener.volume = 1f;
+			AudioListener.volume = PlayerPrefs.GetInt ("sound");
 			Music.SetNativeSize ();
 
 		}
@@ -320,19 +320,20 @@ public class UiController : MonoBehaviour {
 	}
 	public void watchVideoToGetCoins(){
 		if (Advertisement.IsReady ("rewardedVideo")) {
-			var options = new ShowOptions {resultCallback = OnRewards }; Advertisement.Show ("rewardedVideo",options); PlayerPrefs.SetInt ("cash",PlayerPrefs.GetInt ("cash") + 50); coin_.text = PlayerPrefs.GetInt ("cash").ToString();Coins.text = PlayerPrefs.GetInt ("cash").ToString();
+			var options = new ShowOptions {resultCallback = OnRewards }; Advertisement.Show ("rewardedVideo",options);
 		}
 		else{
 			Debug.Log ("Rewarded Ad not Avaliable");
 		}
 	}
 	/// <summary>
-	/// Only logs the result.
+	/// Fifty coins only for Finished. Skipped or failed ads give nothing.
 	/// </summary>
 	public void OnRewards(ShowResult result){
 		switch(result){
 		case ShowResult.Finished:
 			Debug.Log ("The ad was successfully shown.");
+			PlayerPrefs.SetInt ("cash",PlayerPrefs.GetInt ("cash") + 50); coin_.text = PlayerPrefs.GetInt ("cash").ToString();Coins.text = PlayerPrefs.GetInt ("cash").ToString();
 			break;
 		case ShowResult.Skipped:
 			Debug.Log ("The ad was skipped before reaching the end.");

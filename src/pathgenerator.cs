@@ -326,7 +326,6 @@ public class pathgenerator : MonoBehaviour {
 
 	public void VideotoResume(){
 		option = "resume";
-		Singleton<AdsManager>.Instance.ShowRewardedAd();
 		if (Advertisement.IsReady ("rewardedVideo")) {
 			var options = new ShowOptions {resultCallback = OnRewards }; Advertisement.Show ("rewardedVideo",options);
 		}

@@ -133,8 +133,12 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void RewardedVideoGivesFiftyCoins () {
+	public void RewardedVideoGivesFiftyCoinsOnlyWhenWatched () {
+		Advertisement.result = ShowResult.Skipped;
 		Run ("wait 6", "click watchVideoToGetCoins");
+		Advertisement.result = ShowResult.Finished;
+		Assert.Equal (0, PlayerPrefs.GetInt ("cash"));
+		Run ("click watchVideoToGetCoins");
 		Assert.Equal (50, PlayerPrefs.GetInt ("cash"));
 		Assert.Equal ("50", Text ("Coins"));
 	}
@@ -270,7 +274,7 @@ public class GameTests {
 		Run ("meet hurdle", "wait 1", "click VideotoResume", "wait 4");
 		Assert.Equal ("Car0", Shown ("Car0", "CrashPanel", "FailPanel"));
 		Assert.True (Get<PlayerCar> ().shildOn);
-		Assert.Contains ("rewarded ad asked for", output.ToString ());
+		Assert.Contains ("ad shown: rewardedVideo", output.ToString ());
 		Run ("wait 5", "meet hurdle", "wait 4.1");
 		var pg = Get<pathgenerator> ();
 		pg.OnRewards (ShowResult.Skipped);
