@@ -134,7 +134,8 @@ public class UiController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Stored 1 means on and 0 means off; the icon and listener volume follow.
+	/// Stored 1 means on and 0 means off; the icon and listener volume follow, and sound on keeps
+	/// the volume 0 while music is off.
 	/// </summary>
 	public void SoundBtn(){
 
@@ -149,7 +150,7 @@ public class UiController : MonoBehaviour {
 			Sound.sprite = s_on;
 			Sound.SetNativeSize ();
 			PlayerPrefs.SetInt ("sound",1);
-			AudioListener.volume = 1f;
+			AudioListener.volume = PlayerPrefs.GetInt ("music");
 		}
 	}
 

@@ -108,7 +108,7 @@ public class GameTests {
 		ui = Get<UiController> ();
 		Assert.Equal ("s_off m_off 0 0 0", ui.Sound.sprite.name + " " + ui.Music.sprite.name + " " + PlayerPrefs.GetInt ("sound") + " " + PlayerPrefs.GetInt ("music") + " " + AudioListener.volume);
 		Run ("click Setting_btn", "click SoundBtn");
-		Assert.Equal ("s_on 1 1", ui.Sound.sprite.name + " " + PlayerPrefs.GetInt ("sound") + " " + AudioListener.volume);
+		Assert.Equal ("s_on 1 0", ui.Sound.sprite.name + " " + PlayerPrefs.GetInt ("sound") + " " + AudioListener.volume);
 		AudioListener.volume = 0f;
 		Run ("click Musicbtn", "click Setting_ok");
 		Assert.Equal ("m_on 1 1 ", ui.Music.sprite.name + " " + PlayerPrefs.GetInt ("music") + " " + AudioListener.volume + " " + Shown ("SettingPanel"));
