@@ -109,7 +109,6 @@ public class GameTests {
 		Assert.Equal ("s_off m_off 0 0 0", ui.Sound.sprite.name + " " + ui.Music.sprite.name + " " + PlayerPrefs.GetInt ("sound") + " " + PlayerPrefs.GetInt ("music") + " " + AudioListener.volume);
 		Run ("click Setting_btn", "click SoundBtn");
 		Assert.Equal ("s_on 1 0", ui.Sound.sprite.name + " " + PlayerPrefs.GetInt ("sound") + " " + AudioListener.volume);
-		AudioListener.volume = 0f;
 		Run ("click Musicbtn", "click Setting_ok");
 		Assert.Equal ("m_on 1 1 ", ui.Music.sprite.name + " " + PlayerPrefs.GetInt ("music") + " " + AudioListener.volume + " " + Shown ("SettingPanel"));
 	}
