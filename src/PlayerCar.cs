@@ -32,7 +32,7 @@ public class PlayerCar : MonoBehaviour {
 
 			PlayerPrefs.SetInt ("cash",PlayerPrefs.GetInt ("cash") + 1);
 
-			var eff = Instantiate (pg.effect, other.transform.position, other.transform.rotation);
+			Instantiate (pg.effect, other.transform.position, other.transform.rotation);
 
 		}
 
@@ -40,7 +40,7 @@ public class PlayerCar : MonoBehaviour {
 
 			other.gameObject.SetActive (false);
 
-			var eff = Instantiate (pg.effect, other.transform.position, other.transform.rotation);
+			Instantiate (pg.effect, other.transform.position, other.transform.rotation);
 
 			turnOff ();
 
