@@ -101,7 +101,7 @@ public class pathgenerator : MonoBehaviour {
 		// share the same order.
 		cur_car = PlayerCar[UiController.selectedCar].GetComponent<RCC_CarControllerV3>();
 		cur_car.gameObject.SetActive(true);
-		cur_car.transform.position = StartPoint[bg].position + new Vector3(0,0,0);
+		cur_car.transform.position = StartPoint[bg].position;
 		cur_car.transform.rotation = StartPoint[bg].rotation;
 
 		x = prefabwise_x_distance [bg];
@@ -113,7 +113,7 @@ public class pathgenerator : MonoBehaviour {
 		for (int i = 0; i < numberOfObjects; i++) {
 			
 			Transform go = Instantiate (prefab[bg]);
-			go.localPosition = new Vector3(nextPosition.x,nextPosition.y,nextPosition.z);
+			go.localPosition = nextPosition;
 			nextPosition.x += x;
 			objectQueue.Enqueue (go);
 
@@ -170,7 +170,7 @@ public class pathgenerator : MonoBehaviour {
 	{
 		yield return new WaitForSeconds (4f);
 		Transform go = objectQueue.Dequeue ();
-		go.localPosition = new Vector3(nextPosition.x,nextPosition.y,nextPosition.z);
+		go.localPosition = nextPosition;
 		nextPosition.x += x;
 		objectQueue.Enqueue (go);
 
