@@ -275,12 +275,12 @@ public class pathgenerator : MonoBehaviour {
 
 		if (starttimer) {
 		
-			hoe_fail ();
+			ShowFailPanel ();
 		}
 		StopCoroutine (Fail ());
 	}
 
-	void hoe_fail(){
+	void ShowFailPanel(){
 
 
 		// Freezes play behind the fail panel. A finished ad sets timeScale back to 1.
