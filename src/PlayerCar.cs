@@ -42,7 +42,7 @@ public class PlayerCar : MonoBehaviour {
 
 			Instantiate (pg.effect, other.transform.position, other.transform.rotation);
 
-			turnOff ();
+			TurnShieldOn ();
 
 		}
 	}
@@ -50,7 +50,7 @@ public class PlayerCar : MonoBehaviour {
 	/// <summary>
 	/// Switches the shield on and refills its bar; it is also used by ad rewards.
 	/// </summary>
-	public void turnOff(){
+	public void TurnShieldOn(){
 
 		shildOn = true;
 		pg.SetTrigger (shildOn);

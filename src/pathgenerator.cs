@@ -370,12 +370,12 @@ public class pathgenerator : MonoBehaviour {
 			cur_car.gameObject.SetActive(true);
 			CrashPanel.SetActive (false);
 			FailPanel.SetActive(false);
-			cur_car.GetComponent<PlayerCar>().turnOff();
+			cur_car.GetComponent<PlayerCar>().TurnShieldOn();
 			cur_car.ResetCar();
 	}
 	public void Ressult(){
 
-		cur_car.GetComponent<PlayerCar>().turnOff();
+		cur_car.GetComponent<PlayerCar>().TurnShieldOn();
 	}
 
 	/// <summary>
